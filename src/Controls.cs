@@ -78,7 +78,7 @@ public class Controls : MonoBehaviour {
         Inputs(player);
         Dash();
 
-        player.constraints = RigidbodyConstraints2D.FreezeRotation;
+        player.constraints |= RigidbodyConstraints2D.FreezeRotation;
     }
 
     void OnTriggerEnter2D(Collider2D other)

@@ -139,22 +139,27 @@ public class GameTests
         return frames;
     }
 
+    // P1's thunder turns the rival's stick; P2's earthquake holds the rival still.
     [Theory]
-    [InlineData(4, false, false, 10)]
-    [InlineData(4, true, false, 0)]
-    [InlineData(4, false, true, 20)]
-    [InlineData(0, false, false, 0)]
-    public void ThunderTurnsTheStickOfARivalInTheCircle(int walk, bool shielded, bool upgraded, int frames)
+    [InlineData("P1", 4, false, false, 10)]
+    [InlineData("P1", 4, true, false, 0)]
+    [InlineData("P1", 4, false, true, 20)]
+    [InlineData("P1", 0, false, false, 0)]
+    [InlineData("P2", 4, false, false, 10)]
+    public void UltimateHoldsARivalInTheCircleForItsTime(string attacker, int walk, bool shielded, bool upgraded, int frames)
     {
         Match();
+        var (controls, rival) = attacker == "P1" ? (Program.P1, Program.P2) : (Program.P2, Program.P1);
         for (int frame = 0; frame < walk; frame++)
-            Frame("Horizontal_P1=1");
-        Program.P1.hasUlt = true;
-        Program.P1.hasUlt_V2 = upgraded;
-        Program.P2.hasShield = shielded;
-        Assert.Equal(frames, Lasting("Ultimate_P1", "Horizontal_P2=1", () => Body(Program.P2).velocity.x < 0));
-        Assert.False(Program.P1.hasUlt || Program.P1.hasUlt_V2 || Program.P2.hasShield);
-        Assert.Equal(upgraded ? 15f : 3f, Program.P1.GetComponent<CircleCollider2D>().radius);
+            Frame($"Horizontal_{attacker}={Math.Sign(-controls.transform.position.x)}");
+        controls.hasUlt = true;
+        controls.hasUlt_V2 = upgraded;
+        rival.hasShield = shielded;
+        float x = rival.transform.position.x;
+        Func<bool> holds = attacker == "P1" ? () => Body(rival).velocity.x < 0 : () => x == (x = rival.transform.position.x);
+        Assert.Equal(frames, Lasting("Ultimate_" + attacker, $"Horizontal_{rival.name}=1", holds));
+        Assert.False(controls.hasUlt || controls.hasUlt_V2 || rival.hasShield);
+        Assert.Equal(upgraded ? 15f : 3f, controls.GetComponent<CircleCollider2D>().radius);
     }
 
     [Theory]
