@@ -15,7 +15,7 @@ public static class Program
     public const float PlayerX = 5f, BodyRadius = 1.5f, GoalX = 12f, GoalRadius = 2f, WaveRange = 6f, WaveForce = 300f;
 
     public static MainMenuManager Menu;
-    public static Dictionary<string, Action> Buttons = new();
+    static Dictionary<string, Action> buttons = new();
     public static Controls P1, P2;
     public static Goal_Script Ball;
     public static ScoresDisplay Board;
@@ -50,7 +50,7 @@ public static class Program
         Engine.Frame(0.1f, held);
         // The button is pressed after the frame's scripts, so a scene it loads comes at the frame's end.
         if (click)
-            Buttons.GetValueOrDefault(words[1])?.Invoke();
+            buttons.GetValueOrDefault(words[1])?.Invoke();
         if (Menu != null)
             return "menu: " + string.Join(", ", new[] { Menu.Title, Menu.Credits }.Where(o => o.active).Select(o => o.name));
         return $"{Show(icons1)} | {Show(icons2)} | ball {(Vector2)Ball.transform.position} | red {redScore.text} green {greenScore.text}";
@@ -67,13 +67,13 @@ public static class Program
         Menu.Title = new GameObject("Title");
         Menu.Credits = new GameObject("Credits");
         Menu.Credits.SetActive(false);
-        Buttons = new() { ["Toggle"] = Menu.Toggle, ["LoadGame"] = Menu.LoadGame, ["QuitGame"] = Menu.QuitGame };
+        buttons = new() { ["Toggle"] = Menu.Toggle, ["LoadGame"] = Menu.LoadGame, ["QuitGame"] = Menu.QuitGame };
     }
 
     static void BuildMatch()
     {
         Menu = null;
-        Buttons = new();
+        buttons = new();
         var ball = new GameObject("Ball");
         ball.AddComponent<Rigidbody2D>();
         ball.AddComponent<CircleCollider2D>();
