@@ -20,7 +20,6 @@ public static class Program
     public static Goal_Script Ball;
     public static ScoresDisplay Board;
     static Text redScore, greenScore;
-    static PlayerIcons icons1, icons2;
 
     public static void Main()
     {
@@ -53,7 +52,7 @@ public static class Program
             buttons.GetValueOrDefault(words[1])?.Invoke();
         if (Menu != null)
             return "menu: " + string.Join(", ", new[] { Menu.Title, Menu.Credits }.Where(o => o.active).Select(o => o.name));
-        return $"{Show(icons1)} | {Show(icons2)} | ball {(Vector2)Ball.transform.position} | red {redScore.text} green {greenScore.text}";
+        return $"{Show(Board.player1)} | {Show(Board.player2)} | ball {(Vector2)Ball.transform.position} | red {redScore.text} green {greenScore.text}";
     }
 
     static string Show(PlayerIcons icons) =>
@@ -92,8 +91,8 @@ public static class Program
         redScore.text = "0";
         Board.PlayerGreenScoreDisplay = greenScore = new GameObject("GreenScore").AddComponent<Text>();
         greenScore.text = "0";
-        Board.player1 = icons1 = Icons(P1);
-        Board.player2 = icons2 = Icons(P2);
+        Board.player1 = Icons(P1);
+        Board.player2 = Icons(P2);
     }
 
     static Controls Player(string name, string tag, float x, Controls.UltimatePool ultimate, GameObject ball)
