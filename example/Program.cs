@@ -95,7 +95,7 @@ public static class Program
         Board.player2 = Icons(P2);
     }
 
-    static Controls Player(string name, string tag, float x, Controls.UltimatePool ultimate, GameObject ball)
+    public static Controls Player(string name, string tag, float x, Controls.UltimatePool ultimate, GameObject ball)
     {
         var player = new GameObject(name) { tag = tag, layer = Controls.LAYERPLAYER };
         player.transform.position = new Vector3(x, 0, 0);

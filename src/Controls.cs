@@ -71,7 +71,7 @@ public class Controls : MonoBehaviour {
     void Update()
     {
         // The trigger circle is the ultimate's reach, so it is resized every frame to follow
-        // rangeUltimate, which Ultimate() changes.
+        // rangeUltimate, which the upgrade and Ultimate() change.
         UltZone.radius = rangeUltimate;
         // Inputs runs before Dash so the fresh stick velocity is what the boost multiplies this
         // frame.
@@ -127,18 +127,18 @@ public class Controls : MonoBehaviour {
 
     /// <summary>
     /// Undoes one ultimate effect after the delay. The is* flags are shared by every coroutine, so
-    /// the first one to finish clears the flag and later ones for the same ultimate fall through
-    /// without restoring.
+    /// each keeps the ones it started with: the first to finish clears the flag for the others.
     /// </summary>
     IEnumerator ExecuteAfterTime(float time, Rigidbody2D ennemy)
     {
+        bool earthQuake = isEarthQuake, thunder = isThunder;
         yield return new WaitForSeconds(time);
-        if (isEarthQuake)
+        if (earthQuake)
         {
             ennemy.constraints = RigidbodyConstraints2D.None;
             isEarthQuake = false;
         }
-        else if (isThunder)
+        else if (thunder)
         {
             var soob = ennemy.GetComponent<Controls>();
             soob.coeffAxis = 1;
@@ -156,7 +156,7 @@ public class Controls : MonoBehaviour {
 
     /// <summary>
     /// The V2 flag wins over the plain one: range 15 and a 2 second effect instead of 3 and 1. Both
-    /// flags are cleared afterwards, so one press spends the ultimate.
+    /// flags are cleared afterwards, so one press spends the ultimate and the circle goes back to 3.
     /// </summary>
     void Ultimate(UltimatePool ult)
     {
@@ -224,6 +224,7 @@ public class Controls : MonoBehaviour {
 
         hasUlt = false;
         hasUlt_V2 = false;
+        rangeUltimate = 3f;
     }
 
     void returnMenu(){
@@ -253,6 +254,8 @@ public class Controls : MonoBehaviour {
                 {
                     if(hasUlt){
                         hasUlt_V2 = true;
+                        // Widened now, as the rivals are gathered by the trigger before the press.
+                        rangeUltimate = 15f;
                     }else{
                         hasShield = true;
                     }

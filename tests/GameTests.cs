@@ -139,7 +139,8 @@ public class GameTests
         return frames;
     }
 
-    // P1's thunder turns the rival's stick; P2's earthquake holds the rival still.
+    // P1's thunder turns the rival's stick; P2's earthquake holds the rival still. The upgrade is won
+    // by dashing the rival from 1 life to 0 on the way, which leaves it outside the plain circle.
     [Theory]
     [InlineData("P1", 4, false, false, 10)]
     [InlineData("P1", 4, true, false, 0)]
@@ -150,16 +151,37 @@ public class GameTests
     {
         Match();
         var (controls, rival) = attacker == "P1" ? (Program.P1, Program.P2) : (Program.P2, Program.P1);
-        for (int frame = 0; frame < walk; frame++)
-            Frame($"Horizontal_{attacker}={Math.Sign(-controls.transform.position.x)}");
+        string stick = $"Horizontal_{attacker}={Math.Sign(-controls.transform.position.x)}";
         controls.hasUlt = true;
-        controls.hasUlt_V2 = upgraded;
+        rival.PlayerLife = upgraded ? 1 : 3;
+        for (int frame = 0; frame < walk; frame++)
+            Frame(stick + (upgraded && frame == 0 ? " Dash_" + attacker : ""));
+        Assert.Equal(upgraded, controls.hasUlt_V2);
         rival.hasShield = shielded;
         float x = rival.transform.position.x;
         Func<bool> holds = attacker == "P1" ? () => Body(rival).velocity.x < 0 : () => x == (x = rival.transform.position.x);
         Assert.Equal(frames, Lasting("Ultimate_" + attacker, $"Horizontal_{rival.name}=1", holds));
         Assert.False(controls.hasUlt || controls.hasUlt_V2 || rival.hasShield);
-        Assert.Equal(upgraded ? 15f : 3f, controls.GetComponent<CircleCollider2D>().radius);
+        Assert.Equal(3f, controls.GetComponent<CircleCollider2D>().radius);
+    }
+
+    [Theory]
+    [InlineData("P1")]
+    [InlineData("P2")]
+    public void UltimateOnTwoRivalsLetsBothGo(string attacker)
+    {
+        Match();
+        var (controls, rival) = attacker == "P1" ? (Program.P1, Program.P2) : (Program.P2, Program.P1);
+        var teammate = Program.Player("P3", rival.tag, rival.transform.position.x, rival.ultimates, Program.Ball.gameObject);
+        for (int frame = 0; frame < 4; frame++)
+            Frame($"Horizontal_{attacker}={Math.Sign(-controls.transform.position.x)}");
+        controls.hasUlt = true;
+        Func<Controls, bool> free = c => c.coeffAxis == 1 && (Body(c).constraints & RigidbodyConstraints2D.FreezePositionX) == 0;
+        Frame("Ultimate_" + attacker);
+        Assert.False(free(rival) || free(teammate));
+        for (int frame = 0; frame < 10; frame++)
+            Frame("");
+        Assert.True(free(rival) && free(teammate));
     }
 
     [Theory]
