@@ -153,7 +153,8 @@ public class GameTests
         var (controls, rival) = attacker == "P1" ? (Program.P1, Program.P2) : (Program.P2, Program.P1);
         string stick = $"Horizontal_{attacker}={Math.Sign(-controls.transform.position.x)}";
         controls.hasUlt = true;
-        rival.PlayerLife = upgraded ? 1 : 3;
+        if (upgraded)
+            rival.PlayerLife = 1;
         for (int frame = 0; frame < walk; frame++)
             Frame(stick + (upgraded && frame == 0 ? " Dash_" + attacker : ""));
         Assert.Equal(upgraded, controls.hasUlt_V2);
