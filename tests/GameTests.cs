@@ -139,6 +139,13 @@ public class GameTests
         return frames;
     }
 
+    // The attacker, its rival and the stick that walks the attacker toward the rival.
+    static (Controls, Controls, string) Facing(string attacker)
+    {
+        var (controls, rival) = attacker == "P1" ? (Program.P1, Program.P2) : (Program.P2, Program.P1);
+        return (controls, rival, $"Horizontal_{attacker}={Math.Sign(-controls.transform.position.x)}");
+    }
+
     // P1's thunder turns the rival's stick; P2's earthquake holds the rival still. The upgrade is won
     // by dashing the rival from 1 life to 0 on the way, which leaves it outside the plain circle.
     [Theory]
@@ -150,8 +157,7 @@ public class GameTests
     public void UltimateHoldsARivalInTheCircleForItsTime(string attacker, int walk, bool shielded, bool upgraded, int frames)
     {
         Match();
-        var (controls, rival) = attacker == "P1" ? (Program.P1, Program.P2) : (Program.P2, Program.P1);
-        string stick = $"Horizontal_{attacker}={Math.Sign(-controls.transform.position.x)}";
+        var (controls, rival, stick) = Facing(attacker);
         controls.hasUlt = true;
         if (upgraded)
             rival.PlayerLife = 1;
@@ -172,10 +178,10 @@ public class GameTests
     public void UltimateOnTwoRivalsLetsBothGo(string attacker)
     {
         Match();
-        var (controls, rival) = attacker == "P1" ? (Program.P1, Program.P2) : (Program.P2, Program.P1);
+        var (controls, rival, stick) = Facing(attacker);
         var teammate = Program.Player("P3", rival.tag, rival.transform.position.x, rival.ultimates, Program.Ball.gameObject);
         for (int frame = 0; frame < 4; frame++)
-            Frame($"Horizontal_{attacker}={Math.Sign(-controls.transform.position.x)}");
+            Frame(stick);
         controls.hasUlt = true;
         Func<Controls, bool> free = c => c.coeffAxis == 1 && (Body(c).constraints & RigidbodyConstraints2D.FreezePositionX) == 0;
         Frame("Ultimate_" + attacker);
