@@ -140,8 +140,7 @@ public class Controls : MonoBehaviour {
         }
         else if (thunder)
         {
-            var soob = ennemy.GetComponent<Controls>();
-            soob.coeffAxis = 1;
+            ennemy.GetComponent<Controls>().coeffAxis = 1;
             isThunder = false;
         }
         else if (isTsunami)
@@ -187,10 +186,9 @@ public class Controls : MonoBehaviour {
                 foreach (var ennemy in ennemyTeam)
                 {
                     if(!ennemy.GetComponent<Controls>().hasShield){
-                        var tmp = ennemy.GetComponent<Controls>();
                         // Negative coeffAxis flips the rival's stick on both axes until the
                         // coroutine sets it back to 1.
-                        tmp.coeffAxis = -1;
+                        ennemy.GetComponent<Controls>().coeffAxis = -1;
                         isThunder = true;
                         StartCoroutine(ExecuteAfterTime(waitOver, ennemy));
                     }else{

@@ -52,8 +52,7 @@ public class Goal_Script : MonoBehaviour {
             foreach (var player in Players)
             {
                 if(player.tag == "Player_Team_Red"){
-                    var heh = player.GetComponent<Controls>();
-                    heh.hasUlt = true;
+                    player.GetComponent<Controls>().hasUlt = true;
                 }
             }
         }
@@ -75,8 +74,7 @@ public class Goal_Script : MonoBehaviour {
             {
                 if(player.tag == "Player_Team_Green"){
                     Debug.Log("Found players");
-                    var heh = player.GetComponent<Controls>();
-                    heh.hasUlt = true;
+                    player.GetComponent<Controls>().hasUlt = true;
                 }
             }
         }
