@@ -99,7 +99,7 @@ public class Controls : MonoBehaviour {
 
     void Dash()
     {
-        var temp = player.velocity;
+        var stickVelocity = player.velocity;
         if (isActive)
         {
             if (currentTime < MaxTimer)
@@ -115,9 +115,9 @@ public class Controls : MonoBehaviour {
             }
             else
             {
-                // temp was read before the boost this frame, so the last frame of a dash leaves
-                // the plain stick velocity.
-                player.velocity = temp;
+                // Read before the boost this frame, so the last frame of a dash leaves the plain
+                // stick velocity.
+                player.velocity = stickVelocity;
                 isDashed = false;
                 currentTime = 0;
                 isActive = false;
