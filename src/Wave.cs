@@ -38,19 +38,15 @@ public class Wave : MonoBehaviour
 	        }
 
 	        Vector3 posBall = Ball.transform.position;
-	        Vector3 posEnemy = this.gameObject.transform.position;
+	        Vector3 posWave = this.gameObject.transform.position;
 
-            float distance = Vector2.Distance(posBall, posEnemy);
+            float distance = Vector2.Distance(posBall, posWave);
 	        if (distance <= Range)
 	        {
-                // Falloff from 1 at distance 0 to 0 at Range, e.g. distance 2 of Range 4 gives
-                // 0.5.
-                float fraction = -1f*((distance*100/Range)-100)/100;
-
                 Rigidbody2D rgdBall = Ball.GetComponent<Rigidbody2D>();
-                Vector3 forceVector = posBall - posEnemy;
-                // Same falloff as fraction; the clamp is only reached at exactly Range since
-                // farther balls are skipped.
+                Vector3 forceVector = posBall - posWave;
+                // Falloff from 1 at distance 0 to 0 at Range, e.g. distance 2 of Range 4 gives
+                // 0.5; the clamp is only reached at exactly Range since farther balls are skipped.
                 float hitpercent = 1f - forceVector.magnitude/Range;
                 if (hitpercent <= 0f)
                 {
